@@ -472,9 +472,8 @@ public class HighlightRulesForm : DevExpress.XtraEditors.XtraForm
             BackgroundHex = "transparent",
         };
         _ruleViewModels.Add(newRule);
-        // Since the grid is sorted by priority, RowCount - 1 is the last visible row. That row may
-        // not be the new one, which has priority 50.
-        gridView.FocusedRowHandle = gridView.RowCount - 1;
+        // The grid is sorted by priority, so the new rule's row is looked up among the shown rows.
+        gridView.FocusedRowHandle = Enumerable.Range(0, gridView.RowCount).First(h => gridView.GetRow(h) == newRule);
         gridView.FocusedColumn = gridView.Columns["Name"];
         gridView.ShowEditor();
     }
@@ -500,14 +499,14 @@ public class HighlightRulesForm : DevExpress.XtraEditors.XtraForm
 
     private void BtnMoveUp_Click(object? sender, System.EventArgs e)
     {
-        // The focused row handle is used as an index into the binding list. Because the grid is
-        // sorted by priority descending, the neighbour in the list can differ from the row shown
-        // above. Swapping priorities then re-sorts the grid, and that is how the row moves.
+        // The rows are taken by row handle, so the rule swaps with the row shown above it in the
+        // priority-sorted grid. Swapping priorities then re-sorts the grid, and that is how the
+        // row moves.
         int focusedIndex = gridView.FocusedRowHandle;
         if (focusedIndex <= 0) return;
 
-        var current = _ruleViewModels[focusedIndex];
-        var prev = _ruleViewModels[focusedIndex - 1];
+        var current = (RuleViewModel)gridView.GetRow(focusedIndex)!;
+        var prev = (RuleViewModel)gridView.GetRow(focusedIndex - 1)!;
 
         // Swap priorities
         (current.Priority, prev.Priority) = (prev.Priority, current.Priority);
@@ -517,13 +516,13 @@ public class HighlightRulesForm : DevExpress.XtraEditors.XtraForm
 
     private void BtnMoveDown_Click(object? sender, System.EventArgs e)
     {
-        // The same handle-as-list-index rule applies as in the move-up handler. The last list item
-        // has no next neighbour, so it returns early.
+        // The rows are taken by row handle as in the move-up handler. The last row has no next
+        // neighbour, so it returns early.
         int focusedIndex = gridView.FocusedRowHandle;
-        if (focusedIndex < 0 || focusedIndex >= _ruleViewModels.Count - 1) return;
+        if (focusedIndex < 0 || focusedIndex >= gridView.RowCount - 1) return;
 
-        var current = _ruleViewModels[focusedIndex];
-        var next = _ruleViewModels[focusedIndex + 1];
+        var current = (RuleViewModel)gridView.GetRow(focusedIndex)!;
+        var next = (RuleViewModel)gridView.GetRow(focusedIndex + 1)!;
 
         // Swap priorities
         (current.Priority, next.Priority) = (next.Priority, current.Priority);
@@ -719,7 +718,7 @@ public class RuleViewModel : INotifyPropertyChanged
         if (string.IsNullOrEmpty(hex) || hex == "transparent") return defaultColor;
         try
         {
-            if (hex.StartsWith('#')) hex = hex.Substring(1);
+            if (hex.StartsWith("#")) hex = hex.Substring(1);
             if (hex.Length == 6)
             {
                 int r = System.Convert.ToInt32(hex.Substring(0, 2), 16);

@@ -73,8 +73,7 @@ public partial class MainForm : RibbonForm
         gridView.Appearance.SelectedRow.Font = monoFont;
         // The row height gets 40 percent of the font height as padding. Example: a 15 px font
         // gives (int)21.0 = 21 px. SetupGrid runs before LoadSettings, so the grid starts at 10
-        // points even if a different font size was saved; that saved value is only applied through
-        // ChangeFontSize.
+        // points until LoadSettings applies the saved font size through ChangeFontSize.
         gridView.RowHeight = (int)(monoFont.Height * 1.4);
 
         // Enable highlighting
@@ -103,8 +102,8 @@ public partial class MainForm : RibbonForm
 
         FormClosing += MainForm_FormClosing;
         Shown += MainForm_Shown;
-        // KeyPreview lets the form see keys before the focused control does. Note that Space
-        // toggles pause even while typing in the search box.
+        // KeyPreview lets the form see keys before the focused control does. Space is left to
+        // the search box while it has the focus.
         KeyPreview = true;
         KeyDown += MainForm_KeyDown;
 
@@ -138,6 +137,7 @@ public partial class MainForm : RibbonForm
         // UI settings
         _autoScroll = _settings.AutoScroll;
         _currentFontSize = _settings.FontSize;
+        ChangeFontSize(0);
         barCheckAutoScroll.Checked = _autoScroll;
         barCheckWordWrap.Checked = _settings.WordWrap;
         barCheckLineNumbers.Checked = _settings.ShowLineNumbers;
@@ -275,7 +275,7 @@ public partial class MainForm : RibbonForm
         graphics.DrawString(rule.Name, font, textBrush, textRect, format);
     }
 
-    private void AddFile(string filePath)
+    internal void AddFile(string filePath)
     {
         if (!File.Exists(filePath))
         {
@@ -706,7 +706,7 @@ public partial class MainForm : RibbonForm
                     barBtnRefresh_ItemClick(this, null!);
                     e.Handled = true;
                     break;
-                case Keys.Space:
+                case Keys.Space when !searchControl.ContainsFocus:
                     barBtnStartStop_ItemClick(this, null!);
                     e.Handled = true;
                     break;

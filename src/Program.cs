@@ -1,5 +1,4 @@
 using SimpleWindowsTail.Themes;
-using SimpleWindowsTail.Views;
 
 namespace SimpleWindowsTail;
 
@@ -12,7 +11,9 @@ static class Program
     static void Main(string[] args)
     {
         // Enable high DPI support
+#if NETCOREAPP
         Application.SetHighDpiMode(HighDpiMode.PerMonitorV2);
+#endif
         
         // Enable visual styles
         Application.EnableVisualStyles();
@@ -41,6 +42,7 @@ static class Program
             {
                 foreach (var file in filesToOpen)
                 {
+                    mainForm.AddFile(file);
                 }
             };
         }
