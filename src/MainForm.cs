@@ -123,9 +123,10 @@ public partial class MainForm : RibbonForm
 
     private void LoadSettings()
     {
-        // Window position
+        // Window position; a saved place replaces the designer's centring on the screen.
         if (_settings.WindowWidth > 0 && _settings.WindowHeight > 0)
         {
+            StartPosition = FormStartPosition.Manual;
             Width = _settings.WindowWidth;
             Height = _settings.WindowHeight;
             Left = _settings.WindowX;

@@ -29,7 +29,8 @@ public class SettingsTests : TestBase
 
         var second = OpenMainForm();
 
-        Assert.Equal(new Size(900, 640), second.Size);
+        Assert.Equal(new Rectangle(40, 30, 900, 640), second.Bounds);
+        Assert.Equal(12f, Get<GridView>(second, "gridView").Appearance.Row.Font.Size);
         Assert.False(Get<GridColumn>(second, "colLineNumber").Visible);
         Assert.False(Get<BarCheckItem>(second, "barCheckLineNumbers").Checked);
         Assert.True(Get<GridView>(second, "gridView").OptionsView.RowAutoHeight);
