@@ -25,6 +25,10 @@ namespace DevExpress.LookAndFeel
         public static Color Header => UserLookAndFeel.Default.IsDark ? Color.FromArgb(62, 62, 66) : SystemColors.ControlLight;
         public static Color Selection => UserLookAndFeel.Default.IsDark ? Color.FromArgb(0, 90, 158) : SystemColors.Highlight;
 
+        /// <summary>The colour a fraction t of the way from a to b (opaque).</summary>
+        public static Color Blend(Color a, Color b, double t) =>
+            Color.FromArgb((int)(a.R + (b.R - a.R) * t), (int)(a.G + (b.G - a.G) * t), (int)(a.B + (b.B - a.B) * t));
+
         /// <summary>Gives a control the skin's background (panel or content) and text colour.</summary>
         public static void Apply(Control control, bool content = false)
         {

@@ -212,14 +212,11 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         // ---- Painting ----
 
-        private static Color Blend(Color a, Color b, double t) =>
-            Color.FromArgb((int)(a.R + (b.R - a.R) * t), (int)(a.G + (b.G - a.G) * t), (int)(a.B + (b.B - a.B) * t));
-
         internal void Paint(Graphics g)
         {
             if (_grid == null) return;
             var size = _grid.ClientSize;
-            Color back = SkinColors.Back, fore = SkinColors.Fore, line = Blend(back, fore, 0.15), muted = Blend(back, fore, 0.55);
+            Color back = SkinColors.Back, fore = SkinColors.Fore, line = SkinColors.Blend(back, fore, 0.15), muted = SkinColors.Blend(back, fore, 0.55);
             g.Clear(back);
             using var lineBrush = new SolidBrush(line);
             using var linePen = new Pen(line);
@@ -311,7 +308,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             g.ResetClip();
             g.DrawLine(linePen, IndicatorWidth, y + height - 1, _dataRect.Width, y + height - 1);
             if (focused)
-                using (var pen = new Pen(Blend(SkinColors.Selection, Color.White, 0.35)))
+                using (var pen = new Pen(SkinColors.Blend(SkinColors.Selection, Color.White, 0.35)))
                     g.DrawRectangle(pen, IndicatorWidth, y, area.Width - 1, height - 1);
             if (IndicatorWidth > 0)
             {
