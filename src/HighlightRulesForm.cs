@@ -24,6 +24,7 @@ public class HighlightRulesForm : DevExpress.XtraEditors.XtraForm
     private DevExpress.XtraEditors.PanelControl panelPreview = null!;
     private DevExpress.XtraEditors.LabelControl labelPreview = null!;
     private readonly System.ComponentModel.BindingList<RuleViewModel> _ruleViewModels = new();
+    private readonly Dictionary<(Font, FontStyle), Font> _styledFonts = new();
 
     public HighlightRulesForm(HighlightingService highlightingService)
     {
@@ -154,13 +155,12 @@ public class HighlightRulesForm : DevExpress.XtraEditors.XtraForm
 
         // ── Columns ──
 
-        // Enabled checkbox (unbound - handled via IsEnabled property)
+        // Enabled checkbox (bound to the IsEnabled property)
         var colEnabled = gridView.Columns.AddVisible("IsEnabled", "Aktiv");
         colEnabled.Width = 50;
         colEnabled.MaxWidth = 50;
-        // The unbound type is set here, but the column's field name still matches the IsEnabled
-        // property, so the check box edits that property.
-        colEnabled.UnboundType = DevExpress.Data.UnboundColumnType.Boolean;
+        // The column stays bound, so the check box shows and edits the IsEnabled property.
+        colEnabled.UnboundType = DevExpress.Data.UnboundColumnType.Bound;
         var chkEnabled = new DevExpress.XtraEditors.Repository.RepositoryItemCheckEdit();
         colEnabled.ColumnEdit = chkEnabled;
 
@@ -264,9 +264,11 @@ public class HighlightRulesForm : DevExpress.XtraEditors.XtraForm
             if (row.IsItalic) fontStyle |= FontStyle.Italic;
             if (fontStyle != FontStyle.Regular)
             {
-                // A new Font is made on every paint of a bold or italic cell, taking the current
-                // appearance font, or the row font when that is null, as its base.
-                e.Appearance.Font = new Font(e.Appearance.Font ?? gridView.Appearance.Row.Font, fontStyle);
+                // The styled Font is made once for each base font and style and then reused, taking
+                // the current appearance font, or the row font when that is null, as its base.
+                var key = (e.Appearance.Font ?? gridView.Appearance.Row.Font, fontStyle);
+                if (!_styledFonts.TryGetValue(key, out var font)) _styledFonts[key] = font = new Font(key.Item1, fontStyle);
+                e.Appearance.Font = font;
             }
         }
     }
@@ -508,8 +510,9 @@ public class HighlightRulesForm : DevExpress.XtraEditors.XtraForm
         var current = (RuleViewModel)gridView.GetRow(focusedIndex)!;
         var prev = (RuleViewModel)gridView.GetRow(focusedIndex - 1)!;
 
-        // Swap priorities
+        // Swap priorities; rows of equal priority are shown in list order, so those swap places in it
         (current.Priority, prev.Priority) = (prev.Priority, current.Priority);
+        if (current.Priority == prev.Priority) SwapInList(current, prev);
 
         gridView.RefreshData();
     }
@@ -524,10 +527,20 @@ public class HighlightRulesForm : DevExpress.XtraEditors.XtraForm
         var current = (RuleViewModel)gridView.GetRow(focusedIndex)!;
         var next = (RuleViewModel)gridView.GetRow(focusedIndex + 1)!;
 
-        // Swap priorities
+        // Swap priorities; rows of equal priority swap places in the list, as in the move-up handler
         (current.Priority, next.Priority) = (next.Priority, current.Priority);
+        if (current.Priority == next.Priority) SwapInList(current, next);
 
         gridView.RefreshData();
+    }
+
+    /// <summary>Swaps two rules' places in the list, which orders rows of equal priority.</summary>
+    private void SwapInList(RuleViewModel first, RuleViewModel second)
+    {
+        // The grid is refreshed once by the caller, with the focus still on the moved rule.
+        _ruleViewModels.RaiseListChangedEvents = false;
+        (_ruleViewModels[_ruleViewModels.IndexOf(first)], _ruleViewModels[_ruleViewModels.IndexOf(second)]) = (second, first);
+        _ruleViewModels.RaiseListChangedEvents = true;
     }
 
     private void BtnReset_Click(object? sender, System.EventArgs e)

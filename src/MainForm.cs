@@ -30,6 +30,7 @@ public partial class MainForm : RibbonForm
     private bool _autoScroll = true;
     private bool _isPaused;
     private float _currentFontSize = 10f;
+    private readonly Dictionary<(Font, FontStyle), Font> _styledFonts = new();
 
     public MainForm()
     {
@@ -268,7 +269,7 @@ public partial class MainForm : RibbonForm
         using var textBrush = new SolidBrush(rule.IsEnabled ? rule.ForegroundColor : AppTheme.TextMuted);
 
         var textRect = new Rectangle(bounds.X + 18, bounds.Y, bounds.Width - 20, bounds.Height);
-        var format = new StringFormat
+        using var format = new StringFormat
         {
             LineAlignment = StringAlignment.Center,
             Trimming = StringTrimming.EllipsisCharacter
@@ -355,9 +356,11 @@ public partial class MainForm : RibbonForm
                 if (rule.IsBold || rule.IsItalic)
                 {
                     var style = rule.GetFontStyle();
-                    // This builds a new Font each time a styled content cell is painted, from
-                    // whatever font the cell appearance already carries.
-                    e.Appearance.Font = new Font(e.Appearance.Font, style);
+                    // The styled Font is built once for each font the cell appearance carries and
+                    // each style, then reused for every styled content cell painted.
+                    var key = (e.Appearance.Font, style);
+                    if (!_styledFonts.TryGetValue(key, out var font)) _styledFonts[key] = font = new Font(key.Item1, style);
+                    e.Appearance.Font = font;
                 }
             }
             else

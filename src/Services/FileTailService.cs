@@ -180,7 +180,12 @@ public class FileTailService : IDisposable
                 if (stream.Length == lastPosition) return;
 
                 stream.Position = lastPosition;
-                using var reader = new StreamReader(stream, Encoding.UTF8, true);
+                // Only whole lines are read: a last line whose newline the writer has not written
+                // yet stays in the file for the next read.
+                var buffer = new byte[stream.Length - lastPosition];
+                var count = stream.Read(buffer, 0, buffer.Length);
+                var readTo = lastPosition + (count == 0 ? 0 : Array.LastIndexOf(buffer, (byte)'\n', count - 1) + 1);
+                using var reader = new StreamReader(new MemoryStream(buffer, 0, (int)(readTo - lastPosition)), Encoding.UTF8, true);
 
                 var newEntries = new List<LogEntry>();
                 string? line;
@@ -200,11 +205,11 @@ public class FileTailService : IDisposable
                     newEntries.Add(entry);
                 }
 
-                // The position is taken from the underlying stream after the reader has consumed
-                // it to the end, so the next read starts after everything handled here.
-                _filePositions[filePath] = stream.Position;
+                // The position is set after the last whole line, so the next read starts after
+                // everything handled here.
+                _filePositions[filePath] = readTo;
                 _lineNumbers[filePath] = lineNumber;
-                watchedFile.LastPosition = stream.Position;
+                watchedFile.LastPosition = readTo;
                 watchedFile.LineCount = lineNumber;
 
                 if (newEntries.Count > 0)

@@ -141,7 +141,7 @@ namespace DevExpress.Utils.Svg
 
 namespace DevExpress.Data
 {
-    public enum UnboundColumnType { Boolean = 1 }
+    public enum UnboundColumnType { Bound, Boolean }
 
     public enum ColumnSortOrder { None, Descending }
 }

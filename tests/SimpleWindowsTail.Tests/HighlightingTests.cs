@@ -154,6 +154,11 @@ public class RulesDialogTests : TestBase
         Call(_dialog, "BtnMoveDown_Click", _dialog, EventArgs.Empty);
         Assert.Equal((abovePriority, belowPriority), (above.Priority, Shown(HandleOf("Erfolg")).Priority));
         Assert.Equal(ownPriority, below.Priority);
+
+        // The new rule shares its priority with "HTTP-Fehler" shown above it, and still moves.
+        _view.FocusedRowHandle = HandleOf("Neue Regel");
+        Call(_dialog, "BtnMoveUp_Click", _dialog, EventArgs.Empty);
+        Assert.Equal((HandleOf("HTTP-Fehler") - 1, "Neue Regel"), (HandleOf("Neue Regel"), Shown(_view.FocusedRowHandle).Name));
     }
 
     [Fact]

@@ -60,6 +60,14 @@ public class MainFormTests : TestBase
         Assert.True(WaitFor(() => View(form).RowCount == 3, 1000));
         Assert.Equal((1, "new"), (Row(form, 2).LineNumber, Row(form, 2).Content));
 
+        // A line is shown once its newline is written, not before.
+        File.AppendAllText(path, "half");
+        Pump(300);
+        File.AppendAllText(path, " line\n");
+        Assert.True(WaitFor(() => View(form).RowCount == 4, 1000));
+        Pump(300);
+        Assert.Equal((4, 2, "half line"), (View(form).RowCount, Row(form, 3).LineNumber, Row(form, 3).Content));
+
         File.Delete(path);
         Click(form, "barBtnRefresh");
         Assert.True(WaitFor(() => Caption(form, "barStaticItemStatus").StartsWith("Fehler: ")));
@@ -220,6 +228,9 @@ public class MainFormTests : TestBase
         var cell = new DevExpress.Utils.AppearanceObject();
         Call(form, "GridView_RowCellStyle", view, new RowCellStyleEventArgs(0, content, cell));
         Assert.Equal((Themes.AppTheme.ErrorBackground, Themes.AppTheme.ErrorColor, true), (row.BackColor, cell.ForeColor, cell.Font.Bold));
+        var repainted = new DevExpress.Utils.AppearanceObject();
+        Call(form, "GridView_RowCellStyle", view, new RowCellStyleEventArgs(0, content, repainted));
+        Assert.Same(cell.Font, repainted.Font);
 
         var plainRow = new DevExpress.Utils.AppearanceObject();
         Call(form, "GridView_RowStyle", view, new RowStyleEventArgs(1, plainRow));
