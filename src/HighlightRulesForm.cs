@@ -99,7 +99,7 @@ public class HighlightRulesForm : DevExpress.XtraEditors.XtraForm
             Text = "Vorschau: Wählen Sie eine Regel aus",
             AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.None,
         };
-        labelPreview.Appearance.Font = AppTheme.GetMonoFont(11, FontStyle.Regular);
+        labelPreview.Appearance.Font = AppTheme.GetMonoFont(AppTheme.FontSizeMedium, FontStyle.Regular);
         labelPreview.Appearance.ForeColor = AppTheme.TextMuted;
         panelPreview.Controls.Add(labelPreview);
 
@@ -398,7 +398,7 @@ public class HighlightRulesForm : DevExpress.XtraEditors.XtraForm
         var fontStyle = FontStyle.Regular;
         if (rule.IsBold) fontStyle |= FontStyle.Bold;
         if (rule.IsItalic) fontStyle |= FontStyle.Italic;
-        labelPreview.Appearance.Font = AppTheme.GetMonoFont(11, fontStyle);
+        labelPreview.Appearance.Font = AppTheme.GetMonoFont(AppTheme.FontSizeMedium, fontStyle);
     }
 
     /// <summary>

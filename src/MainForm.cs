@@ -29,7 +29,7 @@ public partial class MainForm : RibbonForm
     private readonly SynchronizationContext? _syncContext;
     private bool _autoScroll = true;
     private bool _isPaused;
-    private float _currentFontSize = 10f;
+    private float _currentFontSize = AppTheme.FontSizeNormal;
     private readonly Dictionary<(Font, FontStyle), Font> _styledFonts = new();
 
     public MainForm()
@@ -265,7 +265,7 @@ public partial class MainForm : RibbonForm
         if (rule.IsBold) { fontStyle |= FontStyle.Bold; }
         if (rule.IsItalic) { fontStyle |= FontStyle.Italic; }
 
-        using var font = new Font("Segoe UI", 8.5f, fontStyle);
+        using var font = new Font(AppTheme.FontFamilyUI, 8.5f, fontStyle);
         using var textBrush = new SolidBrush(rule.IsEnabled ? rule.ForegroundColor : AppTheme.TextMuted);
 
         var textRect = new Rectangle(bounds.X + 18, bounds.Y, bounds.Width - 20, bounds.Height);

@@ -21,7 +21,7 @@ static class Program
         
         // Set up DevExpress
         DevExpress.LookAndFeel.UserLookAndFeel.Default.SetSkinStyle(DevExpress.LookAndFeel.SkinStyle.Office2019Black);
-        DevExpress.Utils.AppearanceObject.DefaultFont = new Font("Segoe UI", 9F);
+        DevExpress.Utils.AppearanceObject.DefaultFont = new Font(AppTheme.FontFamilyUI, AppTheme.FontSizeSmall);
 
         // Global error handling
         Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
