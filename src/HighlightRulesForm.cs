@@ -504,11 +504,11 @@ public class HighlightRulesForm : DevExpress.XtraEditors.XtraForm
         // The rows are taken by row handle, so the rule swaps with the row shown above it in the
         // priority-sorted grid. Swapping priorities then re-sorts the grid, and that is how the
         // row moves.
-        int focusedIndex = gridView.FocusedRowHandle;
-        if (focusedIndex <= 0) return;
+        int focusedHandle = gridView.FocusedRowHandle;
+        if (focusedHandle <= 0) return;
 
-        var current = (RuleViewModel)gridView.GetRow(focusedIndex)!;
-        var prev = (RuleViewModel)gridView.GetRow(focusedIndex - 1)!;
+        var current = (RuleViewModel)gridView.GetRow(focusedHandle)!;
+        var prev = (RuleViewModel)gridView.GetRow(focusedHandle - 1)!;
 
         // Swap priorities; rows of equal priority are shown in list order, so those swap places in it
         (current.Priority, prev.Priority) = (prev.Priority, current.Priority);
@@ -521,11 +521,11 @@ public class HighlightRulesForm : DevExpress.XtraEditors.XtraForm
     {
         // The rows are taken by row handle as in the move-up handler. The last row has no next
         // neighbour, so it returns early.
-        int focusedIndex = gridView.FocusedRowHandle;
-        if (focusedIndex < 0 || focusedIndex >= gridView.RowCount - 1) return;
+        int focusedHandle = gridView.FocusedRowHandle;
+        if (focusedHandle < 0 || focusedHandle >= gridView.RowCount - 1) return;
 
-        var current = (RuleViewModel)gridView.GetRow(focusedIndex)!;
-        var next = (RuleViewModel)gridView.GetRow(focusedIndex + 1)!;
+        var current = (RuleViewModel)gridView.GetRow(focusedHandle)!;
+        var next = (RuleViewModel)gridView.GetRow(focusedHandle + 1)!;
 
         // Swap priorities; rows of equal priority swap places in the list, as in the move-up handler
         (current.Priority, next.Priority) = (next.Priority, current.Priority);

@@ -302,16 +302,16 @@ public partial class MainForm : RibbonForm
     private void RemoveSelectedFiles()
     {
         var selectedIndices = listBoxFiles.SelectedIndices.Cast<int>().ToList();
-        var filesToRemove = _fileTailService.WatchedFiles.ToList();
+        var watchedFiles = _fileTailService.WatchedFiles.ToList();
 
         // Indices come from the list box but are resolved against a snapshot of WatchedFiles. This
         // relies on the list box holding the files in the same order, which RefreshFilesListBox
         // keeps. Indices past the snapshot are skipped.
         foreach (var index in selectedIndices.OrderByDescending(i => i))
         {
-            if (index >= 0 && index < filesToRemove.Count)
+            if (index >= 0 && index < watchedFiles.Count)
             {
-                _fileTailService.RemoveFile(filesToRemove[index].FilePath);
+                _fileTailService.RemoveFile(watchedFiles[index].FilePath);
             }
         }
 
@@ -632,11 +632,11 @@ public partial class MainForm : RibbonForm
         {
             // 56 px is taken as the height of the ribbon's tab strip. The logo is centered
             // vertically in the part of the ribbon below it, and kept 20 px from the right edge.
-            const int columnHeaderHeight = 56;
-            var logoAreaHeight = ribbonControl.Height - columnHeaderHeight;
+            const int tabStripHeight = 56;
+            var logoAreaHeight = ribbonControl.Height - tabStripHeight;
             pictureLogo.Location = new Point(
                 ribbonControl.Width - pictureLogo.Width - 20,
-                columnHeaderHeight + (logoAreaHeight - pictureLogo.Height) / 2);
+                tabStripHeight + (logoAreaHeight - pictureLogo.Height) / 2);
         }
     }
 
