@@ -78,7 +78,7 @@ public abstract class TestBase : IDisposable
 
     /// <summary>Calls one of the form's own (private) handlers or methods.</summary>
     protected static object? Call(object target, string method, params object?[] args) =>
-        Find(target.GetType(), method).Invoke(target is Type ? null : target, args);
+        Find(target.GetType(), method).Invoke(target, args);
 
     private static MethodInfo Find(Type type, string method) =>
         type.GetMethod(method, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)!;
